@@ -219,7 +219,7 @@ public class GamePage : MonoBehaviour {
 
     // Pushes outward from the tower's vertical axis in the horizontal plane, then turns the push
     // by the camera's yaw.
-    Vector2 direction2D = new Vector2(stick.transform.position.x, stick.transform.position.z).normalized;
+    Vector2 direction2D = new Vector2(stick.transform.localPosition.x, stick.transform.localPosition.z).normalized;
     Vector3 direction = new Vector3(direction2D.x, 0, direction2D.y);
 
     Camera cam = Camera.main;

@@ -15,6 +15,8 @@ public class Reset : MonoBehaviour {
   }
 
   void OnFadeFinished() {
+    // The handlers of the old scene's objects would outlive them.
+    LLEvent.Reset();
     Application.LoadLevel("mainscene");
   }
 }
