@@ -10,6 +10,10 @@ public class iOSARCamera : MonoBehaviour {
     UnityARSessionNativeInterface.ARFrameUpdatedEvent += _ARFrameUpdated;
   }
 
+  void OnDestroy() {
+    UnityARSessionNativeInterface.ARFrameUpdatedEvent -= _ARFrameUpdated;
+  }
+
   void _ARFrameUpdated(UnityARCamera cam)
   {
     Debug.Log("point could count: " + cam.pointCloudData.Length);

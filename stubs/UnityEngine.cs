@@ -293,10 +293,12 @@ namespace UnityEngine {
       foreach (var o in doomed) {
         var component = o as Component;
         if (component != null) {
+          SendOnDestroy(new[] { component });
           component.gameObject.components.Remove(component);
           continue;
         }
         o.destroyed = true;
+        SendOnDestroy(objects.Where(x => x.transform.IsChildOf(((GameObject)o).transform)).SelectMany(x => x.components).ToList());
         objects.RemoveAll(x => x.transform.IsChildOf(((GameObject)o).transform));
       }
       doomed.Clear();
@@ -306,6 +308,15 @@ namespace UnityEngine {
         SceneManagement.SceneManager.LoadScene(name);
       }
       Input.EndFrame();
+    }
+
+    /// <summary>
+    /// OnDestroy to the components that were ever awake.
+    /// </summary>
+    internal static void SendOnDestroy(IEnumerable<Component> components) {
+      foreach (var c in components.Where(c => c.awoken)) {
+        Send(c, "OnDestroy");
+      }
     }
 
     internal static void Resume(Routine r) {
@@ -566,6 +577,7 @@ namespace UnityEngine.SceneManagement {
     /// Destroys every object of the scene, builds the named scene, then wakes its active objects.
     /// </summary>
     public static void LoadScene(string name) {
+      Engine.SendOnDestroy(Engine.objects.SelectMany(o => o.components).ToList());
       foreach (var o in Engine.objects) {
         o.destroyed = true;
       }
