@@ -298,8 +298,9 @@ namespace UnityEngine {
           continue;
         }
         o.destroyed = true;
-        SendOnDestroy(objects.Where(x => x.transform.IsChildOf(((GameObject)o).transform)).SelectMany(x => x.components).ToList());
-        objects.RemoveAll(x => x.transform.IsChildOf(((GameObject)o).transform));
+        var subtree = objects.Where(x => x.transform.IsChildOf(((GameObject)o).transform)).ToList();
+        SendOnDestroy(subtree.SelectMany(x => x.components).ToList());
+        objects.RemoveAll(subtree.Contains);
       }
       doomed.Clear();
       if (nextScene != null) {
